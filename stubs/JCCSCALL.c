@@ -33,7 +33,7 @@ static char *field(char **p)
 static uint16_t *text(char **p, uint16_t *old)
 {
     const unsigned char *s = (const unsigned char *)field(p);
-    uint16_t *out = NULL, *o;
+    uint16_t *out, *o;
     free(old);
     if (!*s)
         return NULL;

@@ -353,7 +353,7 @@ namespace ResponseJsonParser {
                 json.presetData.sections.Add(section);
 
                 OPTIONDATA optdata = new OPTIONDATA();
-                Result.GetPresetByID.Option parent = null;
+                Dictionary<int, Result.GetPresetByID.Option> parents = new Dictionary<int, Result.GetPresetByID.Option>();
                 for (int optloop = 0 ; optloop < optionListSize ; optloop++)
                 {
                     GetOptionUIData(optloop, ref optdata);
@@ -362,6 +362,7 @@ namespace ResponseJsonParser {
                     Marshal.FreeCoTaskMem(Marshal.StringToCoTaskMemUni(optdata.type));
                     Marshal.FreeCoTaskMem(Marshal.StringToCoTaskMemUni(optdata.select));
                     Marshal.FreeCoTaskMem(Marshal.StringToCoTaskMemUni(optdata.groupname));
+                    parents.TryGetValue(optdata.parentoptionid, out Result.GetPresetByID.Option parent);
                     if (optdata.parentoptionid == -1 || parent == null) {
                         section.options.Add(opt);
                     } else {
@@ -371,7 +372,7 @@ namespace ResponseJsonParser {
                         }
                         parent.options.Add(opt);
                     }
-                    parent = opt;
+                    parents[optdata.optionid] = opt;
                 }
 
                 ms.SetLength(0);

@@ -48,16 +48,18 @@ namespace ResponseJsonParser.Tests {
                 "1\t-1\t漢字\tboolean\t0\t0\t\t1\tStyle\n" +
                 "2\t-1\tDigits\tenum\t0\t0\tArabic,Kanji\t1\t\n" +
                 "3\t2\tLength\tnumber\t10\t200\t\t80\t\n" +
-                "4\t-1\tSpaces\tboolean\t0\t0\t\t0\t\n");
+                "4\t2\tWidth\tnumber\t1\t9\t\t5\t\n" +
+                "5\t-1\tSpaces\tboolean\t0\t0\t\t0\t\n");
             var bytes = parser.GeneratePresetByIDResultString(3, "Custom", "2.1");
-            bytes = parser.addSection(bytes, "Main", 4);
+            bytes = parser.addSection(bytes, "Main", 5);
             bytes = parser.addSection(bytes, "Extra", 1);
 
             Assert.Equal("""{"version":"2.1","presetData":{"id":3,"label":"Custom","sections":[{"label":"Main","options":[""" +
                 """{"groupname":"Style","label":"漢字","optionid":1,"type":"boolean","value":true},""" +
-                """{"label":"Digits","optionid":2,"options":[{"label":"Length","max":200,"min":10,"optionid":3,"type":"number","value":80}],"select":[""" +
+                """{"label":"Digits","optionid":2,"options":[{"label":"Length","max":200,"min":10,"optionid":3,"type":"number","value":80},""" +
+                """{"label":"Width","max":9,"min":1,"optionid":4,"type":"number","value":5}],"select":[""" +
                 """{"name":"Arabic","value":0},{"name":"Kanji","value":1}],"type":"enum","value":1},""" +
-                """{"label":"Spaces","optionid":4,"type":"boolean","value":false}]},""" +
+                """{"label":"Spaces","optionid":5,"type":"boolean","value":false}]},""" +
                 """{"label":"Extra","options":[{"groupname":"Style","label":"漢字","optionid":1,"type":"boolean","value":true}]}]}}""", Text(bytes));
         }
 

@@ -79,7 +79,7 @@ namespace ResponseJsonParser {
                     iResult.ignorekey = ignoreKey;
 
                 List<string> cands = new List<string>();
-                for (int i = 0, size = (int)(candcount); i < size; i++)
+                for (int i = 0; i < candcount; i++)
                 {
                     cands.Add(candidates[i]);
                 }
@@ -91,9 +91,8 @@ namespace ResponseJsonParser {
                     return new byte[] { };
                 }
 
-                int nLen = (int)(bytes.Length);
                 var ms = new System.IO.MemoryStream();
-                ms.Write(bytes, 0, nLen);
+                ms.Write(bytes, 0, bytes.Length);
                     if (ms == null) {
                     return new byte[] { };
                     }
@@ -226,9 +225,8 @@ namespace ResponseJsonParser {
                     return new byte[] { };
                 }
 
-                int nLen = (int)(bytes.Length);
                 var ms = new System.IO.MemoryStream();
-                ms.Write(bytes, 0, nLen);
+                ms.Write(bytes, 0, bytes.Length);
                     if (ms == null) {
                     return new byte[] { };
                     }
@@ -331,9 +329,8 @@ namespace ResponseJsonParser {
                     return new byte[] { };
                 }
 
-                int nLen = (int)(bytes.Length);
                 var ms = new System.IO.MemoryStream();
-                ms.Write(bytes, 0, nLen);
+                ms.Write(bytes, 0, bytes.Length);
                     if (ms == null) {
                     return new byte[] { };
                     }
@@ -520,9 +517,8 @@ namespace ResponseJsonParser {
                     return new byte[] { };
                 }
 
-                int nLen = (int)(bytes.Length);
                 var ms = new System.IO.MemoryStream();
-                ms.Write(bytes, 0, nLen);
+                ms.Write(bytes, 0, bytes.Length);
                     if (ms == null) {
                     return new byte[] { };
                     }

@@ -405,8 +405,7 @@ namespace ResponseJsonParser {
 
                 if (type.Equals("boolean"))
                 {
-                    var v = (value != 0) ? 1 : 0;
-                    option.value = (v != 0);
+                    option.value = (value != 0);
                 }
                 else if (type.Equals("enum"))
                 {
